@@ -1,0 +1,19 @@
+using UnityEngine;
+using TMPro;
+
+public class DropdownSample : MonoBehaviour {
+    [SerializeField]
+    private TextMeshProUGUI text;
+
+    [SerializeField]
+    private TMP_Dropdown dropdownWithoutPlaceholder;
+
+    [SerializeField]
+    private TMP_Dropdown dropdownWithPlaceholder;
+
+    public void OnButtonClick () {
+        // Only the placeholder dropdown's value is checked; -1 there means no option has been
+        // chosen.
+        text.text = dropdownWithPlaceholder.value > -1 ? "Selected values:\n" + dropdownWithoutPlaceholder.value + " - " + dropdownWithPlaceholder.value : "Error: Please make a selection";
+    }
+}
