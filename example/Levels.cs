@@ -59,13 +59,12 @@ public static class Levels
             for (int y = -1; y <= Height; y++)
                 if (x < 0 || y < 0 || x == Width || y == Height)
                     Tile("Wall", x, y).AddComponent<Wall>();
-        var door = Tile("Door", 7, 5).AddComponent<Door>();
-        Set(door, "requiredBounces", 2);
-        Set(door, "dotSprite", new Sprite { name = "dot" });
+        Door(7, 5, 2);
 
         if (bulletLevel)
         {
             // Gun 1 fires along row 1 and gun 2 along row 3, both to the right.
+            Door(6, 0, 1);
             var bullet = Make("Bullet", active: false);
             bullet.AddComponent<Bullet>();
             Art(Child(bullet, "bullet"), "bullet");
@@ -151,6 +150,13 @@ public static class Levels
         g.layer = LayerMask.NameToLayer(layer);
         g.AddComponent<BoxCollider2D>();
         return g;
+    }
+
+    static void Door(int x, int y, int requiredBounces)
+    {
+        var door = Tile("Door", x, y).AddComponent<Door>();
+        Set(door, "requiredBounces", requiredBounces);
+        Set(door, "dotSprite", new Sprite { name = "dot" });
     }
 
     static T Gun<T>(string name, int x, int y, string prefabField, GameObject prefab, Vector2 direction) where T : Component
