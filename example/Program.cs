@@ -16,9 +16,14 @@ using Object = UnityEngine.Object;
 /// </summary>
 public static class Host
 {
-    public const string Usage = "usage: key space|1|2|r | mouse X Y | click X Y | rclick X Y | button NAME | dropdown A B | wait N";
+    const string Usage = "usage: key space|1|2|r | mouse X Y | click X Y | rclick X Y | button NAME | dropdown A B | wait N";
     const float FrameTime = 1f / 60f;
     static readonly string[] Facings = { "left", "up", "right", "down" };
+    static readonly Dictionary<string, ButtonControl> Keys = new Dictionary<string, ButtonControl>
+    {
+        ["space"] = Keyboard.current.spaceKey, ["1"] = Keyboard.current.digit1Key,
+        ["2"] = Keyboard.current.digit2Key, ["r"] = Keyboard.current.rKey,
+    };
 
     public static void Main()
     {
@@ -52,16 +57,11 @@ public static class Host
         var words = line.Split(' ', StringSplitOptions.RemoveEmptyEntries);
         int[] numbers = words.Skip(1).Select(w => int.TryParse(w, out int n) ? n : (int?)null).Where(n => n.HasValue).Select(n => n.Value).ToArray();
         bool pair = words.Length == 3 && numbers.Length == 2;
-        var keys = new Dictionary<string, ButtonControl>
-        {
-            ["space"] = Keyboard.current.spaceKey, ["1"] = Keyboard.current.digit1Key,
-            ["2"] = Keyboard.current.digit2Key, ["r"] = Keyboard.current.rKey,
-        };
         int frames = 1;
         switch (words.FirstOrDefault())
         {
-            case "key" when words.Length == 2 && keys.ContainsKey(words[1]):
-                keys[words[1]].Press();
+            case "key" when words.Length == 2 && Keys.ContainsKey(words[1]):
+                Keys[words[1]].Press();
                 break;
             case "mouse" when pair:
                 Point(numbers[0], numbers[1]);
