@@ -9,7 +9,7 @@ using System.Reflection;
 namespace UnityEngine
 {
     public enum FindObjectsInactive { Exclude, Include }
-    public enum FindObjectsSortMode { None, InstanceID }
+    public enum FindObjectsSortMode { None }
 
     public class Object
     {
