@@ -153,6 +153,8 @@ public class GameManager : MonoBehaviour
     {
         if (winUI != null) winUI.SetActive(false);
 
+        gun?.StopBullet();
+        gun2?.StopBullet();
         laserGun?.StopLaser();
         laserGun2?.StopLaser();
 

@@ -140,7 +140,7 @@ public class HUDManager : MonoBehaviour
                    || state == GameManager.GameState.LaserShooting;
 
         if (shootBtnLabel != null) shootBtnLabel.text = isStop ? "Stop" : "Shoot";
-        if (shootBtnBg != null) shootBtnBg.sprite = isStop ? stopSprite : shootSprite;
+        if (shootBtnIcon != null) shootBtnIcon.sprite = isStop ? stopSprite : shootSprite;
     }
 
     // --- Handlers ---

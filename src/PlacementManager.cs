@@ -220,13 +220,13 @@ public class PlacementManager : MonoBehaviour
     private void UnpairPortal(Portal p)
     {
         // Removing the unpaired pending portal just clears the slot. Removing a paired portal
-        // makes its partner the pending one, so the next placed portal pairs with it.
+        // pairs its partner again: with the pending portal if one waits, else it becomes pending.
         if (p == _pendingPortal) { _pendingPortal = null; return; }
         if (p.partnerPortal != null)
         {
             var partner = p.partnerPortal;
             partner.partnerPortal = null;
-            _pendingPortal = partner;
+            PairPortal(partner);
         }
     }
 

@@ -190,6 +190,10 @@ public class Jobs : Play
         Run("key space", "wait 20", "button retry");
         Assert.Empty(All<LaserBeam>());
         Assert.Equal(GameManager.GameState.Placing, State);
+        Host.Load(0);
+        Run("button shoot", "wait 5", "button retry");
+        Assert.Empty(All<Bullet>());
+        Assert.Equal(GameManager.GameState.Placing, State);
     }
 
     [Fact]

@@ -56,7 +56,7 @@ public class Rules : Play
     }
 
     [Fact]
-    public void PortalsPairInPlacementOrderAndAThirdWaits()
+    public void PortalsPairInPlacementOrderAndAThirdWaitsForAFreedPartner()
     {
         Host.Load(0);
         Inventory.Instance.maxPortals = 3;
@@ -65,6 +65,10 @@ public class Rules : Play
         Assert.Same(At<Portal>(2, 2), At<Portal>(1, 1).partnerPortal);
         Assert.Same(At<Portal>(1, 1), At<Portal>(2, 2).partnerPortal);
         Assert.Null(At<Portal>(3, 3).partnerPortal);
+
+        Run("rclick 1 1");
+        Assert.Same(At<Portal>(3, 3), At<Portal>(2, 2).partnerPortal);
+        Assert.Same(At<Portal>(2, 2), At<Portal>(3, 3).partnerPortal);
     }
 
     [Fact]
