@@ -71,15 +71,14 @@ public static class Host
                 Point(numbers[0], numbers[1]);
                 (words[0] == "click" ? Mouse.current.leftButton : Mouse.current.rightButton).Press();
                 break;
-            case "button" when words.Length == 2 && Find<Button>(words[1]) != null:
-                var button = Find<Button>(words[1]);
+            case "button" when words.Length == 2 && Find<Button>(words[1]) is Button button:
                 if (!button.gameObject.activeInHierarchy) { Console.WriteLine($"button {words[1]} is not shown"); break; }
                 foreach (var handler in button.gameObject.GetComponents<IPointerEnterHandler>()) handler.OnPointerEnter(new PointerEventData());
                 foreach (var handler in button.gameObject.GetComponents<IPointerClickHandler>()) handler.OnPointerClick(new PointerEventData());
                 break;
-            case "dropdown" when pair && Find<TMP_Dropdown>("withPlaceholder") != null:
+            case "dropdown" when pair && Find<TMP_Dropdown>("withPlaceholder") is TMP_Dropdown withPlaceholder:
                 Find<TMP_Dropdown>("withoutPlaceholder").value = numbers[0];
-                Find<TMP_Dropdown>("withPlaceholder").value = numbers[1];
+                withPlaceholder.value = numbers[1];
                 break;
             case "wait" when words.Length == 2 && numbers.Length == 1:
                 frames = Math.Max(1, numbers[0]);
