@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.InputSystem;
@@ -24,7 +25,7 @@ public class GameManager : MonoBehaviour
 
     private int _activeBulletCount = 0;
     private bool _isLoadingScene;
-    private readonly System.Collections.Generic.HashSet<Door> activeDoors = new System.Collections.Generic.HashSet<Door>();
+    private readonly HashSet<Door> activeDoors = new HashSet<Door>();
 
     public void RegisterDoor(Door door) => activeDoors.Add(door);
 

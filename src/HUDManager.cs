@@ -110,7 +110,7 @@ public class HUDManager : MonoBehaviour
         // This guards against the HUD being destroyed during the one-frame wait.
         if (this == null) yield break;
         Canvas.ForceUpdateCanvases();
-        UnityEngine.UI.LayoutRebuilder.ForceRebuildLayoutImmediate(GetComponent<RectTransform>());
+        LayoutRebuilder.ForceRebuildLayoutImmediate(GetComponent<RectTransform>());
     }
 
     private void Update()
